@@ -1,5 +1,6 @@
 -- The tables that the three programs read and write, in their plainest form.
 -- db/setup.sh applies this file: it drops and recreates everything in schema public of prt.
+SET client_min_messages TO warning;
 DROP SCHEMA public CASCADE;
 CREATE SCHEMA public;
 
@@ -50,4 +51,23 @@ CREATE TABLE prtrule (
 	ruledataoperator3 text NOT NULL DEFAULT '',
 	product text NOT NULL DEFAULT '',
 	rulepriority integer
+);
+
+-- The employee list written by ExtractXlsProgram: account numbers tki1 to dep6.
+CREATE TABLE pegawai (
+	nopegawai text,
+	namapegawai text,
+	cifno text,
+	tki1 text,
+	tki2 text,
+	tap1 text,
+	tap2 text,
+	tap3 text,
+	dep1 text,
+	dep2 text,
+	dep3 text,
+	dep4 text,
+	dep5 text,
+	dep6 text,
+	datagroup text
 );

@@ -40,7 +40,7 @@ namespace PrtData.Tests
 				var rows = Query(Rows, "T001");
 				Assert.Equal(3, rows.Count);
 				Assert.Equal(new[] { "KCU JAKARTA", "TAPLUS PEGAWAI", "01/01/2020 - 29/02/2020", "BUDI SANTOSO", "0123456789", "12.345.678.9", "IDR",
-					"", "", "", "SALDO AWAL", "", "", "", "", "", "10,000.00", "?", "", "", "", "", "0", "10000", "10000" }, rows[0]);
+					"", "", "", "SALDO AWAL", "", "", "", "", "", "10,000.00", "?", "", "", "", null, "0", "10000", "10000" }, rows[0]);
 				Assert.Equal(new[] { "05/01/2020", "05/01/2020", "DOC001", "SETORAN PT MAJU", "TRF DARI PT MAJU", "GAJI JANUARI", "",
 					"1,500.00", "K", "11,500.00", "SETORANPERUSAHAAN", "PT MAJU", "PT MAJU", "", "2020-01-05", "1500", "11500", "10000" }, rows[1].Skip(7));
 				Assert.Equal(new[] { "03/02/2020", "04/02/2020", "DOC002", "BIAYA ADM BULANAN", "", "", "",

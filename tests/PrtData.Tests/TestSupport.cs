@@ -27,7 +27,7 @@ namespace PrtData.Tests
 		}
 
 		/// <summary>
-		/// Returns the rows of a query, each value as text and null as "".
+		/// Returns the rows of a query, each value as text.
 		/// </summary>
 		public static List<string[]> Query(string sql, params object[] values)
 		{
@@ -40,7 +40,7 @@ namespace PrtData.Tests
 					cmd.Parameters.AddWithValue("p" + i, values[i]);
 				using (NpgsqlDataReader dr = cmd.ExecuteReader())
 					while (dr.Read())
-						rows.Add(Enumerable.Range(0, dr.FieldCount).Select(i => dr.GetValue(i).ToString()).ToArray());
+						rows.Add(Enumerable.Range(0, dr.FieldCount).Select(i => dr.IsDBNull(i) ? null : dr.GetValue(i).ToString()).ToArray());
 			}
 			return rows;
 		}
@@ -59,15 +59,26 @@ namespace PrtData.Tests
 		}
 
 		/// <summary>
+		/// The solution's folder; the tests run from tests/PrtData.Tests/bin/CONFIGURATION/net48.
+		/// </summary>
+		static DirectoryInfo Output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
+		public static string Root = Output.Parent.Parent.Parent.Parent.Parent.FullName;
+
+		/// <summary>
+		/// A file of the tests' data folder.
+		/// </summary>
+		public static string Data(string name)
+		{
+			return Path.Combine(Root, "tests", "PrtData.Tests", "data", name);
+		}
+
+		/// <summary>
 		/// Runs a built program of the solution with mono, as a user does, with standard input
 		/// closed, and returns what it printed.
 		/// </summary>
 		public static string Run(string part, string program, params string[] args)
 		{
-			// The tests run from tests/PrtData.Tests/bin/CONFIGURATION/net48.
-			DirectoryInfo output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
-			string root = output.Parent.Parent.Parent.Parent.Parent.FullName;
-			string exe = Path.Combine(root, part, "bin", output.Parent.Name, output.Name, program);
+			string exe = Path.Combine(Root, part, "bin", Output.Parent.Name, Output.Name, program);
 			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
 			start.UseShellExecute = false;
 			start.RedirectStandardInput = true;
