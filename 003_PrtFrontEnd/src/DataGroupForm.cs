@@ -81,11 +81,12 @@ namespace PrtFrontEnd
                 // The typed name goes to the database as a parameter value, not as SQL text.
                 DB.Execute("insert into prtdatagroup(datagroup) values(@dg)", new NpgsqlParameter("dg", textBoxDataGroup.Text));
                 // Set only after the insert succeeds. A failed insert leaves the dialog open with
-                // _IsOK unchanged.
+                // _IsOK unchanged. DataGroup is set after Close, whose validation of the children
+                // pushes the list's selection into it through the binding.
                 _IsOK = true;
-                DataGroup = textBoxDataGroup.Text;
                 
                 Close();
+                DataGroup = textBoxDataGroup.Text;
             }
             catch (Exception)
             {
