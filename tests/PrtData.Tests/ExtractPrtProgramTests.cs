@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using ExtractPrtProgram;
 using Xunit;
@@ -15,36 +14,21 @@ namespace PrtData.Tests
 		[Fact]
 		public void LoadsStatementFilesIntoTheGroupAndReplacesItOnARerun()
 		{
-			SetRules(new object[] { "SETORANPERUSAHAAN", 1, "SETORAN", "STARTWITH", "AFTER", "DARI", "CONTAIN", "AFTER" },
-				new object[] { "BIAYA", 2, "ADM", "CONTAIN", "BEFORE" });
-			string folder = NewFolder();
-			WriteStatement(Path.Combine(folder, "januari.prt1"), "0123456789",
-				new[]
-				{
-					Line(43, "SALDO AWAL", 104, "10,000.00"),
-					Line(0, "05/01/2020", 14, "05/01/2020", 29, "DOC001", 43, "SETORAN PT MAJU", 80, "1,500.00", 103, "K", 104, "11,500.00"),
-					Line(43, "TRF DARI PT MAJU"),
-					Line(43, "GAJI JANUARI"),
-					Line(80, "S.E & O"),
-				},
-				new[]
-				{
-					Line(0, "03/02/2020", 14, "04/02/2020", 29, "DOC002", 43, "BIAYA ADM BULANAN", 80, "2,000.00", 103, "D", 104, "9,500.00"),
-					Line(0, "JUMLAH", 80, "3,500.00"),
-					Line(80, "S.E & O"),
-				});
+			string folder = StatementFolder();
 
 			for (int run = 0; run < 2; run++)
 			{
 				Assert.Contains("Done.", Run("001_ExtractPrtProgram", "ExtractPrtProgram.exe", folder, "T001"));
 				var rows = Query(Rows, "T001");
-				Assert.Equal(3, rows.Count);
+				Assert.Equal(4, rows.Count);
 				Assert.Equal(new[] { "KCU JAKARTA", "TAPLUS PEGAWAI", "01/01/2020 - 29/02/2020", "BUDI SANTOSO", "0123456789", "12.345.678.9", "IDR",
 					"", "", "", "SALDO AWAL", "", "", "", "", "", "10,000.00", "?", "", "", "", null, "0", "10000", "10000" }, rows[0]);
 				Assert.Equal(new[] { "05/01/2020", "05/01/2020", "DOC001", "SETORAN PT MAJU", "TRF DARI PT MAJU", "GAJI JANUARI", "",
 					"1,500.00", "K", "11,500.00", "SETORANPERUSAHAAN", "PT MAJU", "PT MAJU", "", "2020-01-05", "1500", "11500", "10000" }, rows[1].Skip(7));
-				Assert.Equal(new[] { "03/02/2020", "04/02/2020", "DOC002", "BIAYA ADM BULANAN", "", "", "",
-					"2,000.00", "D", "9,500.00", "BIAYA", "BIAYA", "", "", "2020-02-03", "-2000", "9500", "11500" }, rows[2].Skip(7));
+				Assert.Equal(new[] { "10/01/2020", "10/01/2020", "DOC002", "SETORAN TUNAI", "", "", "",
+					"500.00", "K", "12,000.00", "?", "", "", "", "2020-01-10", "500", "12000", "11500" }, rows[2].Skip(7));
+				Assert.Equal(new[] { "03/02/2020", "04/02/2020", "DOC003", "BIAYA ADM BULANAN", "", "", "",
+					"2,500.00", "D", "9,500.00", "BIAYA", "BIAYA", "", "", "2020-02-03", "-2500", "9500", "12000" }, rows[3].Skip(7));
 			}
 		}
 

@@ -104,11 +104,31 @@ namespace PrtData.Tests
 		}
 
 		/// <summary>
-		/// Writes a .prt1 statement file of account norek of BUDI SANTOSO, each page a header block
-		/// of 14 lines and then the page's own lines.
+		/// Puts two rules in prtrule, a company deposit and a fee, and writes a folder with one .prt1
+		/// statement file of account 0123456789 over January and February 2020, on two pages.
 		/// </summary>
-		public static void WriteStatement(string file, string norek, params string[][] pages)
+		public static string StatementFolder()
 		{
+			SetRules(new object[] { "SETORANPERUSAHAAN", 1, "SETORAN", "STARTWITH", "AFTER", "DARI", "CONTAIN", "AFTER" },
+				new object[] { "BIAYA", 2, "ADM", "CONTAIN", "BEFORE" });
+			string[][] pages =
+			{
+				new[]
+				{
+					Line(43, "SALDO AWAL", 104, "10,000.00"),
+					Line(0, "05/01/2020", 14, "05/01/2020", 29, "DOC001", 43, "SETORAN PT MAJU", 80, "1,500.00", 103, "K", 104, "11,500.00"),
+					Line(43, "TRF DARI PT MAJU"),
+					Line(43, "GAJI JANUARI"),
+					Line(0, "10/01/2020", 14, "10/01/2020", 29, "DOC002", 43, "SETORAN TUNAI", 80, "500.00", 103, "K", 104, "12,000.00"),
+					Line(80, "S.E & O"),
+				},
+				new[]
+				{
+					Line(0, "03/02/2020", 14, "04/02/2020", 29, "DOC003", 43, "BIAYA ADM BULANAN", 80, "2,500.00", 103, "D", 104, "9,500.00"),
+					Line(0, "JUMLAH", 80, "4,500.00"),
+					Line(80, "S.E & O"),
+				},
+			};
 			List<string> lines = new List<string>();
 			foreach (string[] page in pages)
 			{
@@ -116,7 +136,7 @@ namespace PrtData.Tests
 				lines.Add("");
 				lines.Add(Line(0, "LAPORAN REKENING", 73, "01/01/2020 - 29/02/2020".PadRight(26)));
 				lines.Add("");
-				lines.Add(Line(0, "BUDI SANTOSO", 60, "NO. REKENING :", 75, norek));
+				lines.Add(Line(0, "BUDI SANTOSO", 60, "NO. REKENING :", 75, "0123456789"));
 				lines.Add(Line(0, "JL. MERDEKA 1", 60, "NPWP        :", 75, "12.345.678.9"));
 				lines.Add(Line(0, "JAKARTA", 60, "MATA UANG   :", 75, "IDR"));
 				lines.Add("TGL TRANS     TGL VALUTA     NO DOK        URAIAN");
@@ -124,7 +144,9 @@ namespace PrtData.Tests
 				lines.AddRange(Enumerable.Repeat("", 5));
 				lines.AddRange(page);
 			}
-			File.WriteAllLines(file, lines);
+			string folder = NewFolder();
+			File.WriteAllLines(Path.Combine(folder, "rekening.prt1"), lines);
+			return folder;
 		}
 
 		/// <summary>
