@@ -62,7 +62,7 @@ namespace PrtData.Tests
 		/// The solution's folder; the tests run from tests/PrtData.Tests/bin/CONFIGURATION/net48.
 		/// </summary>
 		static DirectoryInfo Output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
-		public static string Root = Output.Parent.Parent.Parent.Parent.Parent.FullName;
+		static string Root = Output.Parent.Parent.Parent.Parent.Parent.FullName;
 
 		/// <summary>
 		/// A file of the tests' data folder.
