@@ -5,6 +5,7 @@ using System.Data.OleDb;
 using System.IO;
 using System.Threading;
 using System.Collections;
+using System.Transactions;
 using Npgsql;
 
 namespace ExtractXlsProgram
@@ -161,9 +162,10 @@ namespace ExtractXlsProgram
 
 		int cnt = 0;
 
-		// All rows of the data group are deleted before the sheet is read and in a separate
-		// connection, so a failure while reading or inserting leaves the group partly or wholly
-		// empty.
+		// All rows of the data group are deleted before the sheet is read. The delete and every
+		// insert run in one transaction, with no time limit, so a failure while reading or
+		// inserting leaves the group as it was.
+		TransactionScope scope = new TransactionScope(TransactionScopeOption.Required, TimeSpan.Zero);
 		DeleteData(datagroup);
 
           Console.WriteLine("Processing " + file_path + " sheetname is " + sheetname);
@@ -259,6 +261,8 @@ namespace ExtractXlsProgram
             }
 
             sourceConnection19.Close();
+            scope.Complete();
+            scope.Dispose();
 
             // cnt counts every row read, including the four skipped ones, so subtracting 4 gives
             // rows inserted; with fewer than 4 rows read this prints a negative number.
@@ -270,7 +274,9 @@ namespace ExtractXlsProgram
           }
           catch (Exception e)
           {
+            scope.Dispose();
             Console.WriteLine("System Error : " + e.Message + "\r\n\r\n" + e.StackTrace);
+            Environment.ExitCode = 1;
             Thread.Sleep(2000);
           }
 				

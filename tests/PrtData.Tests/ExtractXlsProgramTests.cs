@@ -26,11 +26,12 @@ namespace PrtData.Tests
 		}
 
 		[Fact]
-		public void AMissingFileOrANarrowSheetIsReportedAndStoresNoRow()
+		public void AMissingFileOrANarrowSheetIsReportedAndLeavesTheGroupAlone()
 		{
+			Run("002_ExtractXlsProgram", "ExtractXlsProgram.exe", Data("employees.xls"), "T002ERR");
 			Assert.Contains("System Error : File not exist", Run("002_ExtractXlsProgram", "ExtractXlsProgram.exe", Path.Combine(NewFolder(), "datapegawai.xls"), "T002ERR"));
 			Assert.Contains("Error : Xls file field count < 15", Run("002_ExtractXlsProgram", "ExtractXlsProgram.exe", Data("narrow.xls"), "T002ERR"));
-			Assert.Empty(Query("select 1 from pegawai where datagroup=@p0", "T002ERR"));
+			Assert.Equal(3, Query("select 1 from pegawai where datagroup=@p0", "T002ERR").Count);
 		}
 	}
 }
