@@ -145,20 +145,22 @@ namespace PrtFrontEnd
 				_Item._NIP=_Rdr.GetString(0);
 				_Item._Nama=_Rdr.GetString(1);
 				_Item._Site=_Rdr.GetString(2);
-				_Item._Product=_Rdr.GetString(3);
-				_Item._Period=_Rdr.GetString(4);
-				_Item._NoRek=_Rdr.GetString(6);
-				_Item._Bulan=_Rdr.GetInt32(7);
-				_Item._NamaBulan=_Rdr.GetString(8);
-				_Item._SaldoAwal=_Rdr.GetDouble(9);
-				_Item._SetoranPerusahaan=_Rdr.GetDouble(10);
-				_Item._SetoranKaryawan=_Rdr.GetDouble(11);
-				_Item._Biaya=_Rdr.GetDouble(12);
-				_Item._Pencairan=_Rdr.GetDouble(13);
-				_Item._Penempatan=_Rdr.GetDouble(14);
-				_Item._SaldoAkhir=_Rdr.GetDouble(15);
-				_Item._ProductSaldoAwal=_Rdr.GetDouble(16);
-				_Item._ProductSaldoAkhir=_Rdr.GetDouble(17);
+				// The left join leaves the columns below null for an employee with no report data;
+				// those read as "" and 0.
+				_Item._Product=_Rdr.IsDBNull(3) ? "" : _Rdr.GetString(3);
+				_Item._Period=_Rdr.IsDBNull(4) ? "" : _Rdr.GetString(4);
+				_Item._NoRek=_Rdr.IsDBNull(6) ? "" : _Rdr.GetString(6);
+				_Item._Bulan=_Rdr.IsDBNull(7) ? 0 : _Rdr.GetInt32(7);
+				_Item._NamaBulan=_Rdr.IsDBNull(8) ? "" : _Rdr.GetString(8);
+				_Item._SaldoAwal=_Rdr.IsDBNull(9) ? 0 : _Rdr.GetDouble(9);
+				_Item._SetoranPerusahaan=_Rdr.IsDBNull(10) ? 0 : _Rdr.GetDouble(10);
+				_Item._SetoranKaryawan=_Rdr.IsDBNull(11) ? 0 : _Rdr.GetDouble(11);
+				_Item._Biaya=_Rdr.IsDBNull(12) ? 0 : _Rdr.GetDouble(12);
+				_Item._Pencairan=_Rdr.IsDBNull(13) ? 0 : _Rdr.GetDouble(13);
+				_Item._Penempatan=_Rdr.IsDBNull(14) ? 0 : _Rdr.GetDouble(14);
+				_Item._SaldoAkhir=_Rdr.IsDBNull(15) ? 0 : _Rdr.GetDouble(15);
+				_Item._ProductSaldoAwal=_Rdr.IsDBNull(16) ? 0 : _Rdr.GetDouble(16);
+				_Item._ProductSaldoAkhir=_Rdr.IsDBNull(17) ? 0 : _Rdr.GetDouble(17);
 				_Item._TotalSaldoAkhir=_Rdr.GetDouble(18);
 				
 				//additional process
