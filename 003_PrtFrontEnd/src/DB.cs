@@ -54,14 +54,22 @@ namespace PrtFrontEnd
         public static void Execute(string qry, params NpgsqlParameter[] parameters)
         {
             NpgsqlConnection _cn = GetCn();
-            NpgsqlCommand _cm = new NpgsqlCommand(qry, _cn);
-            // Parameter names must match the @ placeholders in qry.
-            foreach (NpgsqlParameter _p in parameters)
+            // Closed in finally, so a failed statement, such as a duplicate insert from the add
+            // dialog, gives its connection back to the pool.
+            try
             {
-                _cm.Parameters.Add(_p);
+                NpgsqlCommand _cm = new NpgsqlCommand(qry, _cn);
+                // Parameter names must match the @ placeholders in qry.
+                foreach (NpgsqlParameter _p in parameters)
+                {
+                    _cm.Parameters.Add(_p);
+                }
+                _cm.ExecuteNonQuery();
             }
-            _cm.ExecuteNonQuery();
-            _cn.Close();
+            finally
+            {
+                _cn.Close();
+            }
         }
 
         public static DataTable GetDataTable(string qry)
