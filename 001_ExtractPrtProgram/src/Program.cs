@@ -82,11 +82,11 @@ namespace ExtractPrtProgram
 			foreach (string ln in data)
 				if (ln.Trim().StartsWith("SALDO AWAL"))
 				{
-					// An opening balance line longer than 100 characters carries its amount from
-					// column 104; a shorter one gets a balance of "0" and its whole tail as
-					// description.
+					// An opening balance line longer than 100 characters has its description in
+					// columns 43-79, a shorter one its whole tail. Only a line that reaches column 104
+					// carries an amount from there; any other gets a balance of "0".
 					string uraian1 = ln.Length>100 ? ln.Substring(43,37).Trim() : ln.Substring(43).Trim();
-					string p_saldo = ln.Length>100 ? ln.Substring(104).Trim() : "0";
+					string p_saldo = ln.Length>104 ? ln.Substring(104).Trim() : "0";
 					cmd.Parameters.Clear();
 					cmd.Parameters.Add("@batch_uid",batch_uid);
 					cmd.Parameters.Add("@batch_dtm",batch_dtm);

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using ExtractPrtProgram;
 using Xunit;
@@ -30,6 +31,16 @@ namespace PrtData.Tests
 				Assert.Equal(new[] { "03/02/2020", "04/02/2020", "DOC003", "BIAYA ADM BULANAN", "", "", "",
 					"2,500.00", "D", "9,500.00", "BIAYA", "BIAYA", "", "", "2020-02-03", "-2500", "9500", "12000" }, rows[3].Skip(7));
 			}
+		}
+
+		[Fact]
+		public void AnOpeningBalanceLineThatEndsBeforeColumn104GetsABalanceOfZero()
+		{
+			string file = Path.Combine(StatementFolder(), "rekening.prt1");
+			File.WriteAllLines(file, File.ReadAllLines(file).Select(ln => ln.Contains("SALDO AWAL") ? Line(43, "SALDO AWAL").PadRight(102) : ln));
+
+			Assert.Contains("Done.", Run("001_ExtractPrtProgram", "ExtractPrtProgram.exe", Path.GetDirectoryName(file), "T001SALDO"));
+			Assert.Equal(new[] { "SALDO AWAL", "0", "0", "0" }, Query("select uraian1, saldo, saldoakhir, saldoawal from prtdata where datagroup=@p0 and tgltrans=''", "T001SALDO").Single());
 		}
 
 		[Fact]
