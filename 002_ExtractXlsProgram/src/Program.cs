@@ -172,30 +172,30 @@ namespace ExtractXlsProgram
 
           try
           {
-            string sourceSql19 = "Provider=Microsoft.Jet.OLEDB.4.0" +
+            string sourceSql = "Provider=Microsoft.Jet.OLEDB.4.0" +
                                     ";Data Source=" + file_path +
                                     @";Extended Properties=""Excel 8.0;HDR=No;" +
                                     "IMEX=1\";";
 
 
-            OleDbConnection sourceConnection19 = new OleDbConnection(sourceSql19);
-            sourceConnection19.Open();
+            OleDbConnection sourceConnection = new OleDbConnection(sourceSql);
+            sourceConnection.Open();
 
-            OleDbCommand sourceCommand19 = new OleDbCommand("SELECT * FROM [" + sheetname + "$]", sourceConnection19);
+            OleDbCommand sourceCommand = new OleDbCommand("SELECT * FROM [" + sheetname + "$]", sourceConnection);
 
-            OleDbDataReader dr19 = sourceCommand19.ExecuteReader();
+            OleDbDataReader dr = sourceCommand.ExecuteReader();
 
-            while (dr19.Read())
+            while (dr.Read())
             {
 
               // Columns 1 to 14 are read below, so at least 15 columns are needed; column 0 is
               // never stored. The check runs before the header skip, so a narrow sheet fails even
               // on its header rows.
-              if (dr19.FieldCount < 15)
+              if (dr.FieldCount < 15)
               {
                 // The reader's connection is closed before throwing because the catch below does
                 // not close it.
-                sourceConnection19.Close();
+                sourceConnection.Close();
                 throw new Exception("Error : Xls file field count < 15");
               }
 
@@ -208,20 +208,20 @@ namespace ExtractXlsProgram
 			continue;
 		}
 
-              var f01 = dr19.GetValue(1);
-              var f02 = dr19.GetValue(2);
-              var f03 = dr19.GetValue(3);
-              var f04 = dr19.GetValue(4);
-              var f05 = dr19.GetValue(5);
-              var f06 = dr19.GetValue(6);
-              var f07 = dr19.GetValue(7);
-              var f08 = dr19.GetValue(8);
-              var f09 = dr19.GetValue(9);
-              var f10 = dr19.GetValue(10);
-              var f11 = dr19.GetValue(11);
-              var f12 = dr19.GetValue(12);
-              var f13 = dr19.GetValue(13);
-              var f14 = dr19.GetValue(14);
+              var f01 = dr.GetValue(1);
+              var f02 = dr.GetValue(2);
+              var f03 = dr.GetValue(3);
+              var f04 = dr.GetValue(4);
+              var f05 = dr.GetValue(5);
+              var f06 = dr.GetValue(6);
+              var f07 = dr.GetValue(7);
+              var f08 = dr.GetValue(8);
+              var f09 = dr.GetValue(9);
+              var f10 = dr.GetValue(10);
+              var f11 = dr.GetValue(11);
+              var f12 = dr.GetValue(12);
+              var f13 = dr.GetValue(13);
+              var f14 = dr.GetValue(14);
 
               // Empty cells come back as DBNull and are stored as empty strings, so the database
               // never receives null for these columns.
@@ -260,7 +260,7 @@ namespace ExtractXlsProgram
 
             }
 
-            sourceConnection19.Close();
+            sourceConnection.Close();
             scope.Complete();
             scope.Dispose();
 
