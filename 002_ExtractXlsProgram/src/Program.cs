@@ -199,8 +199,7 @@ namespace ExtractXlsProgram
                 throw new Exception("Error : Xls file field count < 15");
               }
 
-	    // checked makes an overflow of the row counter throw instead of wrapping.
-	    cnt = checked(cnt + 1);
+	    cnt++;
 
 		// The first four rows of the sheet are headers; HDR=No makes Jet return them as data rows.
 		if (cnt <= 4)
@@ -266,7 +265,7 @@ namespace ExtractXlsProgram
 
             // cnt counts every row read, including the four skipped ones, so subtracting 4 gives
             // rows inserted; with fewer than 4 rows read this prints a negative number.
-            Console.WriteLine("rows inserted : " + checked(cnt - 4).ToString());
+            Console.WriteLine("rows inserted : " + (cnt - 4).ToString());
 
             Console.WriteLine("BYE ...");
             Thread.Sleep(2000);
